@@ -84,6 +84,11 @@ namespace Microsoft.Phone.Controls
 
     public class Pivot : Selector
     {
+        public Pivot()
+        {
+            SelectsFirst = true;
+        }
+
         public object Title { get; set; }
     }
 

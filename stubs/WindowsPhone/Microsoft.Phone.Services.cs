@@ -139,6 +139,11 @@ namespace Microsoft.Phone.Scheduler
             actions.Save(Handset.Path("scheduled.xml"));
         }
 
+        internal static IEnumerable<string> PeriodicTaskNames()
+        {
+            return Load().Elements("action").Where(a => (string)a.Attribute("type") == "PeriodicTask").Select(a => (string)a.Attribute("name"));
+        }
+
         private static XElement Load()
         {
             string file = Handset.Path("scheduled.xml");

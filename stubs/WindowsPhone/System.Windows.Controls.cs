@@ -176,6 +176,12 @@ namespace System.Windows.Controls
 
         public TextWrapping TextWrapping { get; set; }
 
+        internal override void OnTap()
+        {
+            base.OnTap();
+            RaiseGotFocus();
+        }
+
         public void SelectAll()
         {
             SelectedText = text;
@@ -469,11 +475,18 @@ namespace System.Windows.Controls
 
         public event SelectionChangedEventHandler SelectionChanged;
 
+        // a pivot shows its first item until another is chosen
+        internal bool SelectsFirst;
+
         internal override void OnItemsChanged()
         {
             if (selectedIndex >= Items.Count)
             {
                 selectedIndex = -1;
+            }
+            if (SelectsFirst && selectedIndex < 0 && Items.Count > 0)
+            {
+                selectedIndex = 0;
             }
         }
     }

@@ -120,7 +120,7 @@ namespace System.Windows.Markup
                 if (name.Contains('.'))
                 {
                     string[] parts = name.Split('.');
-                    XNamespace ns = attribute.Name.Namespace == XNamespace.None ? element.Name.Namespace : attribute.Name.Namespace;
+                    XNamespace ns = attribute.Name.Namespace == XNamespace.None ? element.GetDefaultNamespace() : attribute.Name.Namespace;
                     SetAttached(ResolveType(ns + parts[0]), parts[1], target, attribute.Value);
                     continue;
                 }

@@ -1,0 +1,12 @@
+using Microsoft.Phone.Controls;
+
+namespace WebPictureViewer
+{
+    public partial class AboutPage : PhoneApplicationPage
+    {
+        public AboutPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
