@@ -173,7 +173,7 @@ namespace WebPictureViewer
             }
             else
             {
-                favoriteLoading = "BrowserAndCanvas";
+                favoriteLoading = "CanvasAndBrowser";
             }
 
             if (settings.Contains("ImageLoadCount"))
@@ -1047,7 +1047,7 @@ namespace WebPictureViewer
                             currentImageCount++;
                             CounterCount++;
                             if ((currentImageCount > MasterData.MyImageUnique.Count - 1) ||
-                                CounterCount > imageLoadCount)
+                                CounterCount >= imageLoadCount)
                             {
                                 if (MasterData.URLLevel == 0)
                                 {

@@ -69,13 +69,13 @@ namespace PhoneHost
                     item.RaiseClick();
                     return;
             }
-            var element = page.FindName(words[1]) as FrameworkElement;
+            var element = (page.FindName(words[1]) ?? Screen.Shown(page).OfType<Button>().FirstOrDefault(b => (b.Content as string) == rest)) as FrameworkElement;
             if (element == null)
             {
                 Handset.Show("[nothing named " + words[1] + " on this page]");
                 return;
             }
-            string text = rest.Substring(words[1].Length).Trim();
+            string text = rest.Substring(Math.Min(rest.Length, words[1].Length)).Trim();
             switch (words[0])
             {
                 case "tap":

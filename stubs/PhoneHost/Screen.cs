@@ -48,6 +48,24 @@ namespace PhoneHost
                 + " back " + ((string)t.Attribute("backBackground") ?? "-") + " count " + ((string)t.Attribute("count") ?? "0")));
         }
 
+        // the elements that the screen shows: the selected pivot item's only, none collapsed
+        internal static IEnumerable<FrameworkElement> Shown(FrameworkElement element)
+        {
+            if (element == null || element.Visibility == Visibility.Collapsed)
+            {
+                yield break;
+            }
+            yield return element;
+            IEnumerable<FrameworkElement> children = element is Pivot pivot ? new[] { pivot.SelectedItem as FrameworkElement } : element.VisualChildren();
+            foreach (FrameworkElement child in children)
+            {
+                foreach (FrameworkElement shown in Shown(child))
+                {
+                    yield return shown;
+                }
+            }
+        }
+
         private static string Item(ApplicationBarMenuItem item)
         {
             return item.IsEnabled ? item.Text : item.Text + " (disabled)";
