@@ -887,7 +887,6 @@ namespace WebPictureViewer
         public void DownloadStringDataCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             MasterData.IsWebClientBusy = false;
-            MasterData.DownloadStringComplete = true;
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 HideBusyAnimation("DownloadStringDataCompleted");
@@ -917,6 +916,7 @@ namespace WebPictureViewer
                 MasterData.DownloadStringResult = false;
             }
 
+            MasterData.DownloadStringComplete = true;
         }
 
         /// <summary>

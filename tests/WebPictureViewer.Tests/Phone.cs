@@ -22,6 +22,7 @@ namespace WebPictureViewer.Tests
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll"));
             start.Environment["PHONE_DATA"] = DataFolder;
             start.Environment["HTTP_PROXY"] = Proxy ?? "";
+            start.Environment["NO_PROXY"] = "127.0.0.1";
             using (Process host = Process.Start(start))
             {
                 Task<string> output = host.StandardOutput.ReadToEndAsync();
@@ -39,10 +40,14 @@ namespace WebPictureViewer.Tests
             }
         }
 
-        // the screen shown after the command
-        public static string After(string output, string command)
+        // the screen shown after the command: its last time, or its nth (from 1)
+        public static string After(string output, string command, int nth = 0)
         {
             int at = output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal);
+            for (int i = 0, from = 0; i < nth; i++, from = at + 1)
+            {
+                at = output.IndexOf("> " + command + "\n", from, StringComparison.Ordinal);
+            }
             string rest = output.Substring(at + command.Length + 3);
             int next = rest.IndexOf("\n> ", StringComparison.Ordinal);
             return next < 0 ? rest : rest.Substring(0, next);

@@ -713,7 +713,6 @@ namespace WebPictureViewer
         public void DownloadStringDataCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             MasterData.IsWebClientBusy = false;
-            MasterData.DownloadStringComplete = true;
 
             Deployment.Current.Dispatcher.BeginInvoke(delegate()
             {
@@ -742,6 +741,7 @@ namespace WebPictureViewer
             {
                 MasterData.DownloadStringResult = false;
             }
+            MasterData.DownloadStringComplete = true;
         }
 
         public void PullImagesFromWeb()
