@@ -9,7 +9,7 @@ namespace WebPictureViewer.Tests
         {
             using (var phone = new Phone())
             {
-                string output = phone.Run("select MainsList 0", "back", "1", "select MainsList 1", "back", "1",
+                string output = phone.Run("select MainsList 0", "back", "1", "select MainsList 1", "back", "1", "select MainsList 2", "back",
                     "select helpList 0", "back", "select settingsList 0", "back", "select settingsList 1");
 
                 string menu = output.Substring(0, output.IndexOf("> select", StringComparison.Ordinal));
@@ -19,6 +19,7 @@ namespace WebPictureViewer.Tests
                 }
                 Assert.StartsWith("=== BingServices ===", Phone.After(output, "select MainsList 0").Trim());
                 Assert.StartsWith("=== IEServices ===", Phone.After(output, "select MainsList 1").Trim());
+                Assert.StartsWith("=== RSSServices ===", Phone.After(output, "select MainsList 2").Trim());
                 Assert.Contains("\"Bing image search\"", Phone.After(output, "select helpList 0"));
                 Assert.Contains("RadioButton WifiOnly", Phone.After(output, "select settingsList 0"));
                 Assert.Contains("=== AboutPage ===", Phone.After(output, "select settingsList 1"));
