@@ -497,7 +497,7 @@ namespace ScheduledTaskAgentImageDownload
                         this.SendToast = false;
                     }
                     this.UpdateFromTime = Convert.ToDateTime(dataUpdHrs);
-                    this.UpdateToTime = Convert.ToDateTime(this.UpdateToTime);
+                    this.UpdateToTime = Convert.ToDateTime(dataUpdMins);
                     this.FileReadSuccess = true;
                 }
             }
@@ -1167,7 +1167,7 @@ namespace ScheduledTaskAgentImageDownload
                 if (this.MyImage[i].ImageURL == this.MyImage[i].ImageMasterPageURL)
                 {
                     ImageUrlFound = false;
-                    for (int j = 0; j <= this.MyImageUnique.Count - 2; j++)
+                    for (int j = 0; j <= this.MyImageUnique.Count - 1; j++)
                     {
                         if (this.MyImageUnique[j].ImageURL == this.MyImage[i].ImageURL)
                         {
@@ -1286,23 +1286,23 @@ namespace ScheduledTaskAgentImageDownload
             urlMatch = httpMatch.Match(webLink);
             if (urlMatch.Success == false)
             {
-                if ((this.DownloadUrl.Substring(rootUrl.Length - 1, 1) == "/") && (webLink.Substring(0, 1) == "/"))
+                if ((rootUrl.Substring(rootUrl.Length - 1, 1) == "/") && (webLink.Substring(0, 1) == "/"))
                 {
-                    MyImage[Ndx].ImageURL = this.DownloadUrl.Substring(0, this.DownloadUrl.Length - 1) + webLink;
+                    MyImage[Ndx].ImageURL = rootUrl.Substring(0, rootUrl.Length - 1) + webLink;
                     MyImage[Ndx].ImageMasterPageURL = MyImage[Ndx].ImageURL;
                     return;
                 }
                 else
                 {
-                    if ((this.DownloadUrl.Substring(rootUrl.Length - 1, 1) != "/") && (webLink.Substring(0, 1) == "/"))
+                    if ((rootUrl.Substring(rootUrl.Length - 1, 1) != "/") && (webLink.Substring(0, 1) == "/"))
                     {
-                        MyImage[Ndx].ImageURL = this.DownloadUrl + webLink;
+                        MyImage[Ndx].ImageURL = rootUrl + webLink;
                         MyImage[Ndx].ImageMasterPageURL = MyImage[Ndx].ImageURL;
                         return;
                     }
                     else
                     {
-                        MyImage[Ndx].ImageURL = this.DownloadUrl + "/" + webLink;
+                        MyImage[Ndx].ImageURL = rootUrl + "/" + webLink;
                         MyImage[Ndx].ImageMasterPageURL = MyImage[Ndx].ImageURL;
                         return;
                     }
