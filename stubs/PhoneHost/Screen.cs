@@ -154,10 +154,6 @@ namespace PhoneHost
                 return "(empty)";
             }
             string text = bitmap.PixelWidth + "x" + bitmap.PixelHeight + " px";
-            if (bitmap is BitmapImage source && source.UriSource != null)
-            {
-                text += " " + source.UriSource;
-            }
             if (!double.IsNaN(image.Width) || !double.IsNaN(image.Height))
             {
                 text += ", shown " + image.ActualWidth + "x" + image.ActualHeight;

@@ -129,7 +129,7 @@ namespace Microsoft.Phone.Controls
 
         internal void RaiseClick()
         {
-            Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+            Click?.Invoke(this, new RoutedEventArgs());
         }
     }
 

@@ -30,7 +30,7 @@ namespace Microsoft.Phone.Tasks
                 PhoneApplicationService.Current?.RaiseDeactivated();
                 page?.NavigatedFrom(away);
                 PhoneApplicationService.Current?.RaiseActivated();
-                page?.NavigatedTo(new NavigationEventArgs(page, PhoneApplicationFrame.Current.CurrentSource) { NavigationMode = NavigationMode.Back });
+                page?.NavigatedTo(new NavigationEventArgs(page, PhoneApplicationFrame.Current.CurrentSource));
             });
         }
     }

@@ -31,12 +31,6 @@ namespace System.Windows.Controls
     {
         public bool IsEnabled { get; set; } = true;
 
-        public Brush Background { get; set; }
-
-        public Brush Foreground { get; set; }
-
-        public double FontSize { get; set; }
-
         public bool Focus()
         {
             RaiseGotFocus();
@@ -81,7 +75,7 @@ namespace System.Windows.Controls
             base.OnTap();
             if (IsEnabled)
             {
-                Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+                Click?.Invoke(this, new RoutedEventArgs());
             }
         }
     }
@@ -106,7 +100,7 @@ namespace System.Windows.Controls
                 }
                 else
                 {
-                    Unchecked?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+                    Unchecked?.Invoke(this, new RoutedEventArgs());
                 }
             }
         }
@@ -119,7 +113,7 @@ namespace System.Windows.Controls
 
         internal virtual void OnChecked()
         {
-            Checked?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+            Checked?.Invoke(this, new RoutedEventArgs());
         }
 
         internal override void OnTap()
@@ -128,7 +122,7 @@ namespace System.Windows.Controls
             if (IsEnabled)
             {
                 IsChecked = this is RadioButton ? true : IsChecked != true;
-                Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+                Click?.Invoke(this, new RoutedEventArgs());
             }
         }
     }
@@ -173,8 +167,6 @@ namespace System.Windows.Controls
         public string SelectedText { get; set; } = "";
 
         public object InputScope { get; set; }
-
-        public TextWrapping TextWrapping { get; set; }
 
         internal override void OnTap()
         {

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Data;
-using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 
 namespace System.Windows.Markup
@@ -292,10 +291,6 @@ namespace System.Windows.Markup
                 return sides.Length == 1
                     ? new Thickness { Left = sides[0], Top = sides[0], Right = sides[0], Bottom = sides[0] }
                     : new Thickness { Left = sides[0], Top = sides[1], Right = sides[2], Bottom = sides[3] };
-            }
-            if (target == typeof(Media.ImageSource))
-            {
-                return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
             }
             if (target == typeof(Media.Brush))
             {

@@ -83,16 +83,6 @@ namespace System.Windows.Media.Imaging
 
     public sealed class BitmapImage : BitmapSource
     {
-        public BitmapImage()
-        {
-        }
-
-        public BitmapImage(Uri uriSource)
-        {
-            UriSource = uriSource;
-        }
-
-        public Uri UriSource { get; set; }
     }
 
     public class WriteableBitmap : BitmapSource

@@ -13,14 +13,6 @@ using WindowsPhone;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode
-    {
-        New,
-        Back,
-        Forward,
-        Refresh
-    }
-
     public class NavigationEventArgs : EventArgs
     {
         public NavigationEventArgs(object content, Uri uri)
@@ -32,8 +24,6 @@ namespace System.Windows.Navigation
         public object Content { get; }
 
         public Uri Uri { get; }
-
-        public NavigationMode NavigationMode { get; internal set; }
     }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
@@ -140,7 +130,7 @@ namespace Microsoft.Phone.Controls
                 goBackPending = false;
                 Page leaving = Content as Page;
                 Page page = backStack.Pop();
-                Enter(page, leaving, page.NavigationContext.Uri, NavigationMode.Back);
+                Enter(page, leaving, page.NavigationContext.Uri);
             });
         }
 
@@ -195,12 +185,12 @@ namespace Microsoft.Phone.Controls
             {
                 backStack.Push(leaving);
             }
-            Enter(page, leaving, source, NavigationMode.New);
+            Enter(page, leaving, source);
         }
 
-        private void Enter(Page page, Page leaving, Uri source, NavigationMode mode)
+        private void Enter(Page page, Page leaving, Uri source)
         {
-            var args = new NavigationEventArgs(page, source) { NavigationMode = mode };
+            var args = new NavigationEventArgs(page, source);
             leaving?.NavigatedFrom(args);
             Content = page;
             CurrentSource = source;

@@ -54,11 +54,6 @@ namespace System.Windows.Threading
             return new DispatcherOperation();
         }
 
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
-        {
-            return BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
         // runs the action on the UI thread and waits for it
         internal void Invoke(Action a)
         {

@@ -98,18 +98,12 @@ namespace System.Windows
         {
             get { return Dispatcher.Main; }
         }
-
-        public bool CheckAccess()
-        {
-            return Dispatcher.CheckAccess();
-        }
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
     public class RoutedEventArgs : EventArgs
     {
-        public object OriginalSource { get; set; }
     }
 
     public enum Visibility
@@ -147,12 +141,6 @@ namespace System.Windows
         Cancel = 2
     }
 
-    public enum MessageBoxButton
-    {
-        OK = 0,
-        OKCancel = 1
-    }
-
     public static class MessageBox
     {
         public static MessageBoxResult Show(string messageBoxText)
@@ -173,11 +161,6 @@ namespace System.Windows
         public double X { get; set; }
 
         public double Y { get; set; }
-
-        public override string ToString()
-        {
-            return X + "," + Y;
-        }
     }
 
     public struct Thickness
@@ -222,13 +205,7 @@ namespace System.Windows
 
     public class UIElement : DependencyObject
     {
-        private Visibility visibility;
-
-        public Visibility Visibility
-        {
-            get { return visibility; }
-            set { visibility = value; }
-        }
+        public Visibility Visibility { get; set; }
 
         public double Opacity { get; set; } = 1;
 
@@ -254,7 +231,7 @@ namespace System.Windows
 
         internal void RaiseGotFocus()
         {
-            GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+            GotFocus?.Invoke(this, new RoutedEventArgs());
         }
     }
 
@@ -289,10 +266,6 @@ namespace System.Windows
         public HorizontalAlignment HorizontalAlignment { get; set; }
 
         public VerticalAlignment VerticalAlignment { get; set; }
-
-        public object Style { get; set; }
-
-        public object Tag { get; set; }
 
         public object DataContext
         {
@@ -348,7 +321,7 @@ namespace System.Windows
 
         internal void RaiseLoaded()
         {
-            Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+            Loaded?.Invoke(this, new RoutedEventArgs());
             foreach (FrameworkElement child in VisualChildren().ToList())
             {
                 child.RaiseLoaded();
@@ -445,7 +418,6 @@ namespace System.Windows.Input
 
     public sealed class GestureEventArgs : RoutedEventArgs
     {
-        public bool Handled { get; set; }
     }
 }
 
