@@ -26,6 +26,7 @@ namespace WindowsPhone
             WebRequest.RegisterPrefix("https://", new BufferedRequests());
         }
 
+        // the first call sets the phone up (the static constructor above)
         internal static void Start()
         {
         }
