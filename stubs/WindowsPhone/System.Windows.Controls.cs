@@ -295,7 +295,6 @@ namespace System.Windows.Controls
 
     public class ItemsPanelTemplate
     {
-        internal XamlTemplate Template;
     }
 
     public class ItemContainerGenerator
@@ -369,7 +368,7 @@ namespace System.Windows.Controls
             Containers.Clear();
             foreach (object item in Items)
             {
-                FrameworkElement container = item as FrameworkElement ?? old.FirstOrDefault(c => c.DataContext == item && !(c is ItemsControl));
+                FrameworkElement container = item as FrameworkElement ?? old.FirstOrDefault(c => c.DataContext == item);
                 if (container == null)
                 {
                     container = CreateContainer(item);

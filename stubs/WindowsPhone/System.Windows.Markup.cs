@@ -38,7 +38,7 @@ namespace System.Windows.Markup
         }
     }
 
-    // a DataTemplate's or ItemsPanelTemplate's content, made anew for each use
+    // a DataTemplate's content, made anew for each use
     internal class XamlTemplate
     {
         internal XElement Element;
@@ -89,9 +89,8 @@ namespace System.Windows.Markup
                 template.Template = new XamlTemplate { Element = element.Elements().First(), Component = component };
                 return instance;
             }
-            if (instance is Controls.ItemsPanelTemplate panelTemplate)
+            if (instance is Controls.ItemsPanelTemplate)
             {
-                panelTemplate.Template = new XamlTemplate { Element = element.Elements().First(), Component = component };
                 return instance;
             }
             Apply(element, instance, component, scope);
