@@ -106,6 +106,28 @@ namespace WebPictureViewer.Tests
         }
 
         [Fact]
+        public void AgentUpdatesTheThirdAndFourthTilesWithoutTheSecondAndGoesOnPastAPageThatFails()
+        {
+            using (var web = new Web())
+            using (var phone = new Phone { Proxy = web.Proxy })
+            {
+                web.Picture("t3.jpg", 10, 10);
+                web.Picture("t4.jpg", 10, 10);
+                web.Page("three.html", "Three", "<img src=\"/t3.jpg\">", "<img src=\"/t4.jpg\">");
+
+                string output = phone.Run("select settingsList 0", "tap LiveTileToggle", "tap checkBoxTile3", "tap checkBoxTile4",
+                    "type TextBoxThirdTileWebsite " + web.Root + "/missing.html", "type TextBoxFourthTileWebsite " + web.Root + "/three.html",
+                    "tap updFromTime", "type TimeBox 00:00", "appbar done", "tap updToTime", "type TimeBox 23:59", "appbar done", "back",
+                    "agent", "agent", "tiles");
+
+                Assert.Contains("[agent] ScheduledTaskAgentImageDownload completed", Phone.After(output, "agent", 2));
+                string tiles = Phone.After(output, "tiles");
+                Assert.Contains("TileID=3 \"Web Pics 3\" front http://graphical.weather.gov/images/conus/Sky1_conus.png back http://graphical.weather.gov/images/conus/T1_conus.png", tiles);
+                Assert.Contains("TileID=4 \"Web Pics 4\" front " + web.Root + "/t4.jpg back " + web.Root + "/t3.jpg", tiles);
+            }
+        }
+
+        [Fact]
         public void AgentOutsideTheUpdateWindowChangesNothing()
         {
             using (var web = new Web())

@@ -539,7 +539,7 @@ namespace ScheduledTaskAgentImageDownload
                             this.NextTileToUpdate = "One";
                             break;
                     }
-                    if ((this.NextTileToUpdate == "Two") && (this.TileTwoPresent == false))
+                    if ((this.NextTileToUpdate == "Two") && (this.TileThreePresent == false) && (this.TileFourPresent == false))
                     {
                         this.NextTileToUpdate = "One";
                     }
@@ -810,9 +810,9 @@ namespace ScheduledTaskAgentImageDownload
                     this.DownloadStringData = "";
                 }
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
-                this.BackGroundWorkerBusy = false;
+                this.ProcessingLinks = false;
             }
         }
 
