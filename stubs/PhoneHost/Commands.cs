@@ -1,7 +1,9 @@
 // The person's commands to the phone stand-in, one a line.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -36,11 +38,18 @@ namespace PhoneHost
                 {
                     OnPhone(words, rest);
                 }
-                catch (Exception exception) when (exception is IndexOutOfRangeException || exception is FormatException || exception is ArgumentException)
+                catch (Exception exception) when ((exception is IndexOutOfRangeException || exception is FormatException || exception is ArgumentException) && !FromApp(exception))
                 {
                     Handset.Show("[commands] " + Help);
                 }
             });
+        }
+
+        // an exception thrown in the app's own code is the app's, not a mistyped command
+        private static bool FromApp(Exception exception)
+        {
+            Assembly app = Application.Current.GetType().Assembly;
+            return new StackTrace(exception).GetFrames().Any(f => f.GetMethod()?.DeclaringType?.Assembly == app);
         }
 
         private static void OnPhone(string[] words, string rest)
