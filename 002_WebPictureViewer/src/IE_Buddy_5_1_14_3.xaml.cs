@@ -570,7 +570,7 @@ namespace WebPictureViewer
 
                 if (match26.Success)
                 {
-                    myImage.DisplayCtsMasterPageURL = match26.ToString();
+                    myImage.DisplayCtsMasterPageURL = myImage.DisplayCtsMasterPageURL.Substring(match26.Index);
                 }
                 else
                 {
@@ -586,7 +586,7 @@ namespace WebPictureViewer
 
                 if (match27.Success)
                 {
-                    myImage.DisplayCtsImageURL = match27.ToString();
+                    myImage.DisplayCtsImageURL = myImage.DisplayCtsImageURL.Substring(match27.Index);
                 }
                 else
                 {
@@ -646,6 +646,7 @@ namespace WebPictureViewer
                 {
                     DownloadMsgCnt = 0;
                 }
+                return;
             }
             DownloadMsgCnt = 0;
 
@@ -672,7 +673,7 @@ namespace WebPictureViewer
 
                 if (match26.Success)
                 {
-                    myImage.DisplayCtsMasterPageURL = match26.ToString();
+                    myImage.DisplayCtsMasterPageURL = myImage.DisplayCtsMasterPageURL.Substring(match26.Index);
                 }
                 else
                 {
@@ -688,7 +689,7 @@ namespace WebPictureViewer
 
                 if (match27.Success)
                 {
-                    myImage.DisplayCtsImageURL = match27.ToString();
+                    myImage.DisplayCtsImageURL = myImage.DisplayCtsImageURL.Substring(match27.Index);
                 }
                 else
                 {
@@ -1109,6 +1110,8 @@ namespace WebPictureViewer
             {
                 if (!ImageUrl.StartsWith("http")) //invalid resource or data connection not availeble
                 {
+                    MasterData.DownloadComplete = true;
+                    MasterData.IsWebClientBusy = false;
                     return;
                 }
 
@@ -1272,7 +1275,8 @@ namespace WebPictureViewer
                 {
                 if (!ImageUrl.StartsWith("http")) //invalid resource or data connection not availeble
                     {
-
+                    MasterData.DownloadComplete = true;
+                    MasterData.IsWebClientBusy = false;
                     return;
                     }
                 ShowBusyAnimation("Downloading image...");
@@ -1652,7 +1656,7 @@ namespace WebPictureViewer
 
             List<ImageAttributes> tempList = new List<ImageAttributes>();
             //put the anchor NEW_IMAGE_CONTENT thumbs first in order in MyImageUnique
-            for (int x = 0; x < MasterData.MyImage.Count - 1; x++)
+            for (int x = 0; x < MasterData.MyImage.Count; x++)
             {
                 if (MasterData.MyImage[x].ImageURL != MasterData.MyImage[x].ImageMasterPageURL)
                 {
@@ -1667,12 +1671,12 @@ namespace WebPictureViewer
             }
 
             //now match MyImage to MyImageUnique and create a unique entry for each
-            for (int x = 0; x < MasterData.MyImage.Count - 1; x++)
+            for (int x = 0; x < MasterData.MyImage.Count; x++)
             {
                 if (MasterData.MyImage[x].ImageURL == MasterData.MyImage[x].ImageMasterPageURL)
                 {
                     ImageFound = false;
-                    for (int y = 0; y < MasterData.MyImageUnique.Count - 1; y++)
+                    for (int y = 0; y < MasterData.MyImageUnique.Count; y++)
                     {
                         if (MasterData.MyImageUnique[y].ImageURL == MasterData.MyImage[x].ImageURL)
                         {
@@ -1704,9 +1708,9 @@ namespace WebPictureViewer
                     //create a new list item
                     tempList.Add(new ImageAttributes());
                     UniqueImageIndex = tempList.Count - 1;
-                    tempList[UniqueImageIndex].ImageMasterPageURL = MasterData.MyImage[i].ImageMasterPageURL;
-                    tempList[UniqueImageIndex].ImageName = MasterData.MyImage[i].ImageName;
-                    tempList[UniqueImageIndex].ImageURL = MasterData.MyImage[i].ImageURL;
+                    tempList[UniqueImageIndex].ImageMasterPageURL = MasterData.MyImageUnique[i].ImageMasterPageURL;
+                    tempList[UniqueImageIndex].ImageName = MasterData.MyImageUnique[i].ImageName;
+                    tempList[UniqueImageIndex].ImageURL = MasterData.MyImageUnique[i].ImageURL;
                     tempList[UniqueImageIndex].ImageIndex = UniqueImageIndex;
                     i = i + 2;
                 }
@@ -1715,9 +1719,9 @@ namespace WebPictureViewer
                     //create a new list item
                     tempList.Add(new ImageAttributes());
                     UniqueImageIndex = tempList.Count - 1;
-                    tempList[UniqueImageIndex].ImageMasterPageURL = MasterData.MyImage[i].ImageMasterPageURL;
-                    tempList[UniqueImageIndex].ImageName = MasterData.MyImage[i].ImageName;
-                    tempList[UniqueImageIndex].ImageURL = MasterData.MyImage[i].ImageURL;
+                    tempList[UniqueImageIndex].ImageMasterPageURL = MasterData.MyImageUnique[i].ImageMasterPageURL;
+                    tempList[UniqueImageIndex].ImageName = MasterData.MyImageUnique[i].ImageName;
+                    tempList[UniqueImageIndex].ImageURL = MasterData.MyImageUnique[i].ImageURL;
                     tempList[UniqueImageIndex].ImageIndex = UniqueImageIndex;
                     i++;
                 }
@@ -1735,9 +1739,9 @@ namespace WebPictureViewer
                     //create a new list item
                     tempList.Add(new ImageAttributes());
                     UniqueImageIndex = tempList.Count - 1;
-                    tempList[UniqueImageIndex].ImageMasterPageURL = MasterData.MyImage[scanUnique].ImageMasterPageURL;
-                    tempList[UniqueImageIndex].ImageName = MasterData.MyImage[scanUnique].ImageName;
-                    tempList[UniqueImageIndex].ImageURL = MasterData.MyImage[scanUnique].ImageURL;
+                    tempList[UniqueImageIndex].ImageMasterPageURL = MasterData.MyImageUnique[scanUnique].ImageMasterPageURL;
+                    tempList[UniqueImageIndex].ImageName = MasterData.MyImageUnique[scanUnique].ImageName;
+                    tempList[UniqueImageIndex].ImageURL = MasterData.MyImageUnique[scanUnique].ImageURL;
                     tempList[UniqueImageIndex].ImageIndex = UniqueImageIndex;
                 }
             }

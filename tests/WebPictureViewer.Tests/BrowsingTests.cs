@@ -40,10 +40,15 @@ namespace WebPictureViewer.Tests
                 web.Picture("thumbs/t3.jpg", 103, 83);
                 web.Picture("big/b2.jpg", 702, 502);
                 web.Picture("big/shared.jpg", 900, 500);
+                web.Picture("big/Photo.JPG", 640, 480);
                 web.Page("index.html", "Gallery",
                     "<a href=\"/p1.html\"><img src=\"/thumbs/t1.jpg\"></a>",
+                    "<img src=\"/big/b2.jpg\">",
                     "<a href=\"" + web.Root + "/p2.html\"><img src=\"" + web.Root + "/thumbs/t2.jpg\"></a>",
-                    "<a href=\"/p3.html\"><img src=\"/thumbs/t3.jpg\"></a>");
+                    "<a href=\"/p3.html\"><img src=\"/thumbs/t3.jpg\"></a>",
+                    "<img src=\"/big/shared.jpg\">",
+                    "<img src=\"/img?u=" + web.Root + "/big/b2.jpg\">",
+                    "<img src=\"/big/Photo.JPG\">");
                 web.Page("p2.html", "Two", "<img src=\"/big/b2.jpg\">", "<img src=\"" + web.Root + "/big/shared.jpg\">");
 
                 string output = phone.Run("select MainsList 1", "type WebAdr " + web.Root + "/", "tap GoPics", "select ThumpPivot1ListBox 1",
@@ -55,6 +60,9 @@ namespace WebPictureViewer.Tests
                 Assert.Contains("0: Image 101x81 px", pictures);
                 Assert.Contains("1: Image 102x82 px", pictures);
                 Assert.Contains("2: Image 103x83 px", pictures);
+                Assert.Contains("3: Image 702x502 px", pictures);
+                Assert.Contains("4: Image 900x500 px", pictures);
+                Assert.Contains("5: Image 640x480 px", pictures);
                 string images = Phone.After(output, "select ThumpPivot1ListBox 1");
                 Assert.Contains("[images]", images);
                 Assert.Contains("0: Image 702x502 px", images);
@@ -106,17 +114,11 @@ namespace WebPictureViewer.Tests
             {
                 web.Picture("g1.jpg", 301, 201);
                 web.Picture("g2.jpg", 302, 202);
-                web.Page("gallery.html", "Gallery", "<img src=\"/g1.jpg\">", "<img src=\"/g2.jpg\">");
-                phone.Run("quit");
-                string saved = Directory.GetFiles(phone.DataFolder, "MyBookMarks.txt", SearchOption.AllDirectories).Single();
-                using (FileStream file = File.Create(saved))
-                {
-                    new XmlSerializer(typeof(List<BookMarks>)).Serialize(file, new List<BookMarks>
-                    {
-                        new BookMarks { BookMarkName = "Gallery", BookMarkUrl = web.Root + "/gallery.html", BookMarkCreateTS = new DateTime(2012, 1, 1, 10, 0, 0) },
-                        new BookMarks { BookMarkName = "Club", BookMarkUrl = club.Address, BookMarkUlrUserid = "ann", BookMarkUrlPwd = "secret", BookMarkCreateTS = new DateTime(2012, 1, 2, 10, 0, 0) }
-                    });
-                }
+                web.Page("Gallery.html", "Gallery", "<img src=\"/g1.jpg\">", "<img src=\"/g2.jpg\">");
+                string host = web.Root.Substring("http://".Length);
+                SaveBookmarks(phone,
+                    new BookMarks { BookMarkName = "Gallery", BookMarkUrl = host + "/Gallery.html", BookMarkCreateTS = new DateTime(2012, 1, 1, 10, 0, 0) },
+                    new BookMarks { BookMarkName = "Club", BookMarkUrl = club.Address, BookMarkUlrUserid = "ann", BookMarkUrlPwd = "secret", BookMarkCreateTS = new DateTime(2012, 1, 2, 10, 0, 0) });
 
                 string output = phone.Run("select MainsList 1", "tap Fav", "select BookMarks 0", "tap GoPics", "tap Fav", "menu BookMarks 1 Edit",
                     "type FavName Pictures", "appbar save", "menu BookMarks 0 Delete", "1", "select BookMarks 0", "pivot MainPivot pictures",
@@ -125,15 +127,42 @@ namespace WebPictureViewer.Tests
                 Assert.Contains("0: \"Club\"; \"" + club.Address + "\"", Phone.After(output, "tap Fav"));
                 Assert.Contains("\"Members only\"", Phone.After(output, "select BookMarks 0", 1));
                 Assert.Contains("TextBox FavName: \"Gallery\"", Phone.After(output, "menu BookMarks 1 Edit"));
-                Assert.Contains("1: \"Pictures\"; \"" + web.Root + "/gallery.html\"", Phone.After(output, "appbar save"));
+                Assert.Contains("1: \"Pictures\"; \"" + host + "/Gallery.html\"", Phone.After(output, "appbar save"));
                 string deleted = Phone.After(output, "1");
                 Assert.Contains("ListBox BookMarks (1 items)", deleted);
                 Assert.Contains("0: \"Pictures\"", deleted);
-                Assert.Contains("WebBrowser MyBrowser: " + web.Root + "/gallery.html \"Gallery\"", Phone.After(output, "select BookMarks 0"));
+                Assert.Contains("WebBrowser MyBrowser: " + web.Root + "/Gallery.html \"Gallery\"", Phone.After(output, "select BookMarks 0"));
                 Assert.Contains("1: Image 302x202 px", Phone.After(output, "pivot MainPivot pictures"));
                 string add = Phone.After(output, "appbar add favorite");
                 Assert.Contains("TextBox FavName: \"Gallery\"", add);
-                Assert.Contains("TextBox FavNameAddress: \"" + web.Root + "/gallery.html\"", add);
+                Assert.Contains("TextBox FavNameAddress: \"" + web.Root + "/Gallery.html\"", add);
+            }
+        }
+
+        [Fact]
+        public void FavouriteWhosePasswordIsRefusedShowsAWebError()
+        {
+            using (var club = new MembersOnly("ann", "secret"))
+            using (var phone = new Phone())
+            {
+                SaveBookmarks(phone, new BookMarks { BookMarkName = "Club", BookMarkUrl = club.Address, BookMarkUlrUserid = "ann", BookMarkUrlPwd = "wrong", BookMarkCreateTS = new DateTime(2012, 1, 2, 10, 0, 0) });
+
+                string output = phone.Run("select MainsList 1", "tap Fav", "select BookMarks 0");
+
+                string refused = Phone.After(output, "select BookMarks 0");
+                Assert.Contains("[message] web error", refused);
+                Assert.Contains("=== IEServices ===", refused);
+            }
+        }
+
+        // the favourites as the app keeps them, in place of those of its first start
+        private static void SaveBookmarks(Phone phone, params BookMarks[] bookmarks)
+        {
+            phone.Run("quit");
+            string saved = Directory.GetFiles(phone.DataFolder, "MyBookMarks.txt", SearchOption.AllDirectories).Single();
+            using (FileStream file = File.Create(saved))
+            {
+                new XmlSerializer(typeof(List<BookMarks>)).Serialize(file, bookmarks.ToList());
             }
         }
 

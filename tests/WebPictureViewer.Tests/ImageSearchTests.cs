@@ -52,6 +52,28 @@ namespace WebPictureViewer.Tests
         }
 
         [Fact]
+        public void PreviousFromTheFirstAndNextOntoTheLastShowTheLastPictureAndToolsWaitForAPicture()
+        {
+            using (var web = new Web())
+            using (var phone = new Phone { Proxy = web.Proxy })
+            {
+                for (int i = 0; i < 10; i++)
+                {
+                    web.Picture("dog " + i + ".jpg", 100 + i, 50);
+                }
+
+                string output = phone.Run("select MainsList 0", "appbar actual size", "appbar save", "type textBox1 dog", "tap Load",
+                    "select BingListBox1 0", "appbar previous", "pivot MainPivot search", "select BingListBox1 8", "appbar next");
+
+                Assert.Contains("=== BingServices ===", Phone.After(output, "appbar actual size"));
+                Assert.Contains("=== BingServices ===", Phone.After(output, "appbar save"));
+                string last = System.Text.RegularExpressions.Regex.Match(Phone.After(output, "tap Load"), @"9: Image (\d+x50) px").Groups[1].Value;
+                Assert.Contains("Image ImgZoom " + last + " px", Phone.After(output, "appbar previous"));
+                Assert.Contains("Image ImgZoom " + last + " px", Phone.After(output, "appbar next"));
+            }
+        }
+
+        [Fact]
         public void CanvasToolsZoomMoveSaveAndShareThePicture()
         {
             using (var web = new Web())

@@ -100,6 +100,7 @@ namespace WebPictureViewer.Pages
      
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)
           {
+          e.Cancel = true;
           NavigationService.GoBack();
           }
 
@@ -294,7 +295,7 @@ namespace WebPictureViewer.Pages
              }
 
 
-          if (!MasterData.IsSecTileUpdateUrlSelected)
+          if (!MasterData.IsThirdTileUpdateUrlSelected)
              {
              if (settings.Contains("ThirdTileUpdateWebsite"))
                 {
@@ -305,7 +306,7 @@ namespace WebPictureViewer.Pages
 
              }
 
-          if (!MasterData.IsSecTileUpdateUrlSelected)
+          if (!MasterData.IsFourthTileUpdateUrlSelected)
              {
              if (settings.Contains("FourthTileUpdateWebsite"))
                 {

@@ -45,7 +45,7 @@ namespace WebPictureViewer
                    string myTemp = myaddr.ToLower() ;
                    if (myTemp.Substring(0, 5) != @"http:" && !myTemp.StartsWith("https:"))
                     {
-                       myaddr = @"http://" + myTemp;
+                       myaddr = @"http://" + myaddr;
                        
                     }
             

@@ -384,7 +384,14 @@ namespace WebPictureViewer
 
         private void wc_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            MyBrowser.NavigateToString(e.Result);
+            try
+            {
+                MyBrowser.NavigateToString(e.Result);
+            }
+            catch
+            {
+                MessageBox.Show("web error");
+            }
         }
 
         private void GotoPage2_click(object sender, RoutedEventArgs e)

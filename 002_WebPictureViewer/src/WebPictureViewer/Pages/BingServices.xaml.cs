@@ -834,6 +834,7 @@ namespace WebPictureViewer
             }
             catch
             {
+                Download1Complete = true;
             }
 
         }
@@ -881,6 +882,7 @@ namespace WebPictureViewer
             }
             catch
             {
+                Download2Complete = true;
             }
         }
         public void BingDownLoadFileData3(object sender, OpenReadCompletedEventArgs e)
@@ -925,6 +927,7 @@ namespace WebPictureViewer
             }
             catch
             {
+                Download3Complete = true;
             }
         }
         public void BingDownLoadFileData4(object sender, OpenReadCompletedEventArgs e)
@@ -969,6 +972,7 @@ namespace WebPictureViewer
             }
             catch
             {
+                Download4Complete = true;
             }
         }
         public void BingDownLoadFileData5(object sender, OpenReadCompletedEventArgs e)
@@ -1013,6 +1017,7 @@ namespace WebPictureViewer
             }
             catch
             {
+                Download5Complete = true;
             }
         }
 
@@ -1117,11 +1122,11 @@ namespace WebPictureViewer
                             return;
                         }
                         MasterData.DisplayImageIndex--;
-                        if (MasterData.DisplayImageIndex > BingDownloadCount - 1)
+                        if (MasterData.DisplayImageIndex < 0)
                         {
-                            MasterData.DisplayImageIndex = 0;
+                            MasterData.DisplayImageIndex = BingDownloadCount - 1;
                         }
-                        if (MasterData.DisplayImageIndex < BingDownloadCount - 1)
+                        if (MasterData.DisplayImageIndex <= BingDownloadCount - 1)
                         {
                             try
                             {
@@ -1156,7 +1161,7 @@ namespace WebPictureViewer
                         {
                             MasterData.DisplayImageIndex = 0;
                         }
-                        if (MasterData.DisplayImageIndex < BingDownloadCount - 1)
+                        if (MasterData.DisplayImageIndex <= BingDownloadCount - 1)
                         {
                             try
                             {
@@ -1189,6 +1194,10 @@ namespace WebPictureViewer
             if (SlideShowActive || !MasterData.DownloadComplete)
             {
                 MessageBox.Show("You cannot save an image when donwload is in progress or slideshow is active. Please try after the download is complete or pause the slideshow.");
+                return;
+            }
+            if (CanvasImageSource == null)
+            {
                 return;
             }
             ShowBusyAnimation("Saving...");
@@ -1270,6 +1279,10 @@ namespace WebPictureViewer
 
         private void ActualSize_Click(Object sender, EventArgs e)
         {
+            if (imageListUri.Count < 1)
+            {
+                return;
+            }
             ImageFitToScreen = false;
             ImgZoom.Stretch = Stretch.UniformToFill;
             ImgZoom.Height = imageListUri[MasterData.DisplayImageIndex].DisplayCtsImageHeight;
@@ -1414,7 +1427,7 @@ namespace WebPictureViewer
                             MasterData.DisplayImageIndex = 0;
                             BingLoadMore_Click(null, null);
                         }
-                        else if (MasterData.DisplayImageIndex < BingDownloadCount - 1)
+                        else if (MasterData.DisplayImageIndex <= BingDownloadCount - 1)
                         {
                             try
                             {

@@ -33,7 +33,7 @@ namespace WebPictureViewer
                    string myTemp = myaddr.ToLower() ;
                    if (myTemp.Substring(0, 5) != @"http:" && !myTemp.StartsWith("https:"))
                     {
-                       myaddr = @"http://" + myTemp;
+                       myaddr = @"http://" + myaddr;
                     }
             }
             MasterData.IsBookmarkSelected = true;

@@ -193,9 +193,6 @@ namespace WebPictureViewer
         {
             GetUserSettings();
 
-            bool ConnectionStatus = CheckNetworkConnection();
-            if (ConnectionStatus == false) return;
-
             pi = SystemTray.ProgressIndicator;
 
             if (pi == null)
@@ -205,6 +202,9 @@ namespace WebPictureViewer
                 pi.IsVisible = false;
                 pi.IsIndeterminate = true;
             }
+
+            bool ConnectionStatus = CheckNetworkConnection();
+            if (ConnectionStatus == false) return;
 
             if (MasterData.IsBookmarkSelected == true)
             {
@@ -443,7 +443,7 @@ namespace WebPictureViewer
                 Match match = regex.Match(CurrentImage.DisplayCtsMasterPageURL);
                 if (match.Success)
                 {
-                    CurrentImage.DisplayCtsMasterPageURL = match.ToString();
+                    CurrentImage.DisplayCtsMasterPageURL = CurrentImage.DisplayCtsMasterPageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -456,7 +456,7 @@ namespace WebPictureViewer
                 Match match = regex.Match(CurrentImage.DisplayCtsImageURL);
                 if (match.Success)
                 {
-                    CurrentImage.DisplayCtsImageURL = match.ToString();
+                    CurrentImage.DisplayCtsImageURL = CurrentImage.DisplayCtsImageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -535,7 +535,7 @@ namespace WebPictureViewer
                 Match match = regex.Match(CurrentImage.DisplayCtsMasterPageURL);
                 if (match.Success)
                 {
-                    CurrentImage.DisplayCtsMasterPageURL = match.ToString();
+                    CurrentImage.DisplayCtsMasterPageURL = CurrentImage.DisplayCtsMasterPageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -548,7 +548,7 @@ namespace WebPictureViewer
                 Match match = regex.Match(CurrentImage.DisplayCtsImageURL);
                 if (match.Success)
                 {
-                    CurrentImage.DisplayCtsImageURL = match.ToString();
+                    CurrentImage.DisplayCtsImageURL = CurrentImage.DisplayCtsImageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -688,6 +688,7 @@ namespace WebPictureViewer
                     HideBusyAnimation("DownloadString");
                 });
                 MasterData.IsWebClientBusy = false;
+                MasterData.DownloadStringComplete = true;
             }
             catch (UriFormatException)
             {
@@ -702,6 +703,7 @@ namespace WebPictureViewer
                     HideBusyAnimation("DownloadString");
                 });
                 MasterData.IsWebClientBusy = false;
+                MasterData.DownloadStringComplete = true;
             }
             while (true)
             {
@@ -922,7 +924,12 @@ namespace WebPictureViewer
             MasterData.IsWebClientBusy = true;
             try
             {
-                if (!ImageUrl.StartsWith("http")) return;
+                if (!ImageUrl.StartsWith("http"))
+                {
+                    MasterData.DownloadComplete = true;
+                    MasterData.IsWebClientBusy = false;
+                    return;
+                }
                 if (MasterData.SelectedBookmarkUserid != "")
                 {
                     WC1.Credentials = new NetworkCredential(MasterData.SelectedBookmarkUserid, MasterData.SelectedBookmarkPassword);
@@ -1079,7 +1086,12 @@ namespace WebPictureViewer
             MasterData.IsWebClientBusy = true;
             try
             {
-                if (!ImageUrl.StartsWith("http")) return;
+                if (!ImageUrl.StartsWith("http"))
+                {
+                    MasterData.DownloadComplete = true;
+                    MasterData.IsWebClientBusy = false;
+                    return;
+                }
                 ShowBusyAnimation("Downloading image...");
 
                 if (MasterData.SelectedBookmarkUserid != "")
@@ -1447,7 +1459,7 @@ namespace WebPictureViewer
             List<WebPictureViewer.ImageAttributes> TempImageList = new List<WebPictureViewer.ImageAttributes>();
 
             // scan non duplicate list for images in one position
-            for (int i = 0; i < MasterData.MyImage.Count - 1; i++)
+            for (int i = 0; i < MasterData.MyImage.Count; i++)
             {
                 if (MasterData.MyImage[i].ImageURL != MasterData.MyImage[i].ImageMasterPageURL)
                 {
@@ -1460,12 +1472,12 @@ namespace WebPictureViewer
                 }
             }
             // scan new list for images in second position
-            for (int i = 0; i < MasterData.MyImage.Count - 1; i++)
+            for (int i = 0; i < MasterData.MyImage.Count; i++)
             {
                 if (MasterData.MyImage[i].ImageURL == MasterData.MyImage[i].ImageMasterPageURL)
                 {
                     NewUrl = false;
-                    for (int j = 0; j < MasterData.MyImageUnique.Count - 1; j++)
+                    for (int j = 0; j < MasterData.MyImageUnique.Count; j++)
                     {
                         if (MasterData.MyImageUnique[j].ImageURL == MasterData.MyImage[i].ImageURL)
                         {
@@ -1500,9 +1512,9 @@ namespace WebPictureViewer
                 {
                     TempImageList.Add(new WebPictureViewer.ImageAttributes());
                     Indexer = TempImageList.Count - 1;
-                    TempImageList[Indexer].ImageMasterPageURL = MasterData.MyImage[i1].ImageMasterPageURL;
-                    TempImageList[Indexer].ImageName = MasterData.MyImage[i1].ImageName;
-                    TempImageList[Indexer].ImageURL = MasterData.MyImage[i1].ImageURL;
+                    TempImageList[Indexer].ImageMasterPageURL = MasterData.MyImageUnique[i1].ImageMasterPageURL;
+                    TempImageList[Indexer].ImageName = MasterData.MyImageUnique[i1].ImageName;
+                    TempImageList[Indexer].ImageURL = MasterData.MyImageUnique[i1].ImageURL;
                     TempImageList[Indexer].ImageIndex = Indexer;
                     i1 += 2;
                 }
@@ -1510,9 +1522,9 @@ namespace WebPictureViewer
                 {
                     TempImageList.Add(new WebPictureViewer.ImageAttributes());
                     Indexer = TempImageList.Count - 1;
-                    TempImageList[Indexer].ImageMasterPageURL = MasterData.MyImage[i1].ImageMasterPageURL;
-                    TempImageList[Indexer].ImageName = MasterData.MyImage[i1].ImageName;
-                    TempImageList[Indexer].ImageURL = MasterData.MyImage[i1].ImageURL;
+                    TempImageList[Indexer].ImageMasterPageURL = MasterData.MyImageUnique[i1].ImageMasterPageURL;
+                    TempImageList[Indexer].ImageName = MasterData.MyImageUnique[i1].ImageName;
+                    TempImageList[Indexer].ImageURL = MasterData.MyImageUnique[i1].ImageURL;
                     TempImageList[Indexer].ImageIndex = Indexer;
                     i1 += 1;
                 }
@@ -1528,9 +1540,9 @@ namespace WebPictureViewer
                 {
                     TempImageList.Add(new WebPictureViewer.ImageAttributes());
                     Indexer = TempImageList.Count - 1;
-                    TempImageList[Indexer].ImageMasterPageURL = MasterData.MyImage[j1].ImageMasterPageURL;
-                    TempImageList[Indexer].ImageName = MasterData.MyImage[j1].ImageName;
-                    TempImageList[Indexer].ImageURL = MasterData.MyImage[j1].ImageURL;
+                    TempImageList[Indexer].ImageMasterPageURL = MasterData.MyImageUnique[j1].ImageMasterPageURL;
+                    TempImageList[Indexer].ImageName = MasterData.MyImageUnique[j1].ImageName;
+                    TempImageList[Indexer].ImageURL = MasterData.MyImageUnique[j1].ImageURL;
                     TempImageList[Indexer].ImageIndex = Indexer;
                 }
             }
@@ -2066,7 +2078,7 @@ namespace WebPictureViewer
             {
                 MasterData.MyImageUnique.Add(mI2);
             }
-            if (MasterData.L2ImagePointer >= MasterData.MyImageUnique.Count - 1)
+            if (MasterData.L2ImageUpperPointer >= MasterData.MyImageUnique.Count - 1)
             {
                 MessageBox.Show("No more images to load");
                 return;
