@@ -44,7 +44,7 @@ namespace WebPictureViewer.Tests
                 web.Page("index.html", "Gallery",
                     "<a href=\"/p1.html\"><img src=\"/thumbs/t1.jpg\"></a>",
                     "<img src=\"/big/b2.jpg\">",
-                    "<a href=\"" + web.Root + "/p2.html\"><img src=\"" + web.Root + "/thumbs/t2.jpg\"></a>",
+                    "<a href=\"/go?to=" + web.Root + "/p2.html\"><img src=\"" + web.Root + "/thumbs/t2.jpg\"></a>",
                     "<a href=\"/p3.html\"><img src=\"/thumbs/t3.jpg\"></a>",
                     "<img src=\"/big/shared.jpg\">",
                     "<img src=\"/img?u=" + web.Root + "/big/b2.jpg\">",
