@@ -250,8 +250,7 @@ namespace WebPictureViewer
             }
             //save the image as Jpeg
             IsolatedStorageFileStream fileStream = isf.CreateFile(imageFile);
-            BitmapImage srcBitmap = new BitmapImage();
-            srcBitmap = (BitmapImage)CanvasImageSource;
+            BitmapImage srcBitmap = (BitmapImage)CanvasImageSource;
             WriteableBitmap wb = new WriteableBitmap(srcBitmap);
             wb.SaveJpeg(fileStream, wb.PixelWidth, wb.PixelHeight, 0, 85);
             fileStream.Close();

@@ -70,7 +70,7 @@ namespace WebPictureViewer
             MasterData.SelectedBookmark = "";
 
             //Set the progress indicator
-            pi = (ProgressIndicator)SystemTray.ProgressIndicator;
+            pi = SystemTray.ProgressIndicator;
             if (pi == null)
             {
                 pi = new ProgressIndicator();
@@ -132,22 +132,22 @@ namespace WebPictureViewer
 
         private void ShowConnectionErrMsg()
         {
-            string connectionType = "";
+            string errmsg = "";
 
             switch (dataConnectionType)
             {
                 case "Wireless80211":
-                    connectionType = "Wifi connection not available, please update settings to use an alternate data connection"; 
+                    errmsg = "Wifi connection not available, please update settings to use an alternate data connection"; 
                     break;
                 case "MobileBroadband":
-                    connectionType = "Cellular data connection not available, please update settings to use an alternate data connection. If a cellular connection is available, try turning off WiFi. "; 
+                    errmsg = "Cellular data connection not available, please update settings to use an alternate data connection. If a cellular connection is available, try turning off WiFi. "; 
                     break;
                 default:
-                    connectionType = "Preferred data connection not available, please update settings to use an alternate data connection"; 
+                    errmsg = "Preferred data connection not available, please update settings to use an alternate data connection"; 
                     break;
 
             }
-            MessageBox.Show(connectionType);
+            MessageBox.Show(errmsg);
         }
 
         /// <summary>
@@ -565,12 +565,12 @@ namespace WebPictureViewer
             if (!myImage.DisplayCtsMasterPageURL.StartsWith("http") && !myImage.DisplayCtsMasterPageURL.StartsWith("https"))
             {
 
-                Regex myRegex26 = new Regex("http://");
-                Match match26 = myRegex26.Match(myImage.DisplayCtsMasterPageURL);
+                Regex regex = new Regex("http://");
+                Match match = regex.Match(myImage.DisplayCtsMasterPageURL);
 
-                if (match26.Success)
+                if (match.Success)
                 {
-                    myImage.DisplayCtsMasterPageURL = myImage.DisplayCtsMasterPageURL.Substring(match26.Index);
+                    myImage.DisplayCtsMasterPageURL = myImage.DisplayCtsMasterPageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -581,12 +581,12 @@ namespace WebPictureViewer
             if (!myImage.DisplayCtsImageURL.StartsWith("http") && !myImage.DisplayCtsImageURL.StartsWith("https"))
             {
 
-                Regex myRegex27 = new Regex("http://");
-                Match match27 = myRegex27.Match(myImage.DisplayCtsImageURL);
+                Regex regex = new Regex("http://");
+                Match match = regex.Match(myImage.DisplayCtsImageURL);
 
-                if (match27.Success)
+                if (match.Success)
                 {
-                    myImage.DisplayCtsImageURL = myImage.DisplayCtsImageURL.Substring(match27.Index);
+                    myImage.DisplayCtsImageURL = myImage.DisplayCtsImageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -668,12 +668,12 @@ namespace WebPictureViewer
             if (!myImage.DisplayCtsMasterPageURL.StartsWith("http") && !myImage.DisplayCtsMasterPageURL.StartsWith("https"))
             {
 
-                Regex myRegex26 = new Regex("http://");
-                Match match26 = myRegex26.Match(myImage.DisplayCtsMasterPageURL);
+                Regex regex = new Regex("http://");
+                Match match = regex.Match(myImage.DisplayCtsMasterPageURL);
 
-                if (match26.Success)
+                if (match.Success)
                 {
-                    myImage.DisplayCtsMasterPageURL = myImage.DisplayCtsMasterPageURL.Substring(match26.Index);
+                    myImage.DisplayCtsMasterPageURL = myImage.DisplayCtsMasterPageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -684,12 +684,12 @@ namespace WebPictureViewer
             if (!myImage.DisplayCtsImageURL.StartsWith("http") && !myImage.DisplayCtsImageURL.StartsWith("https"))
             {
 
-                Regex myRegex27 = new Regex("http://");
-                Match match27 = myRegex27.Match(myImage.DisplayCtsImageURL);
+                Regex regex = new Regex("http://");
+                Match match = regex.Match(myImage.DisplayCtsImageURL);
 
-                if (match27.Success)
+                if (match.Success)
                 {
-                    myImage.DisplayCtsImageURL = myImage.DisplayCtsImageURL.Substring(match27.Index);
+                    myImage.DisplayCtsImageURL = myImage.DisplayCtsImageURL.Substring(match.Index);
                 }
                 else
                 {
@@ -744,7 +744,7 @@ namespace WebPictureViewer
             }
             try
             {
-                if (MasterData.DownloadStringResult == true && MasterData.DownloadStringResult == true)
+                if (MasterData.DownloadStringResult == true)
                 {
                     //page is loaded so extract the images
                     this.Dispatcher.BeginInvoke(new Action(() =>

@@ -597,10 +597,9 @@ namespace WebPictureViewer
 
             try
             {
-                if (MasterData.DownloadStringResult == true && MasterData.DownloadStringResult == true)
+                if (MasterData.DownloadStringResult == true)
                 {
-                    System.Windows.Threading.Dispatcher DS = Deployment.Current.Dispatcher;
-                    DS.BeginInvoke(delegate()
+                    Deployment.Current.Dispatcher.BeginInvoke(delegate()
                     {
                         ShowBusyAnimation("    extracting images links... ");
 
@@ -682,8 +681,7 @@ namespace WebPictureViewer
                     MessageBox.Show("web error");
                 });
                 WC1.CancelAsync();
-                System.Windows.Threading.Dispatcher DS = Deployment.Current.Dispatcher;
-                DS.BeginInvoke(delegate()
+                Deployment.Current.Dispatcher.BeginInvoke(delegate()
                 {
                     HideBusyAnimation("DownloadString");
                 });
@@ -697,8 +695,7 @@ namespace WebPictureViewer
                     MessageBox.Show("Invalid address");
                 });
                 WC1.CancelAsync();
-                System.Windows.Threading.Dispatcher DS = Deployment.Current.Dispatcher;
-                DS.BeginInvoke(delegate()
+                Deployment.Current.Dispatcher.BeginInvoke(delegate()
                 {
                     HideBusyAnimation("DownloadString");
                 });
@@ -773,8 +770,7 @@ namespace WebPictureViewer
         {
             if (MasterData.URLLevel < 2)
             {
-                System.Windows.Threading.Dispatcher DS = Deployment.Current.Dispatcher;
-                DS.BeginInvoke(delegate()
+                Deployment.Current.Dispatcher.BeginInvoke(delegate()
                 {
                     HideBusyAnimation("backgroundWorkerDownloadImage_RunWorkerCompleted");
 
@@ -864,8 +860,7 @@ namespace WebPictureViewer
                             index = ImageNbr;
                             MasterData.PageUrl = MasterData.MyImageUnique[index].ImageMasterPageURL;
                             MasterData.ImageUrl = MasterData.MyImageUnique[index].ImageURL;
-                            System.Windows.Threading.Dispatcher DS = Deployment.Current.Dispatcher;
-                            DS.BeginInvoke(delegate()
+                            Deployment.Current.Dispatcher.BeginInvoke(delegate()
                             {
                                 DownloadImage(MasterData.MyImageUnique[index].ImageURL);
                             });
@@ -1250,12 +1245,12 @@ namespace WebPictureViewer
 
 
             string TempStr = "";
-            Match tmp10 = Reg_match10.Match(pageScript);
+            Match titleMatch = Reg_match10.Match(pageScript);
 
 
-            if (tmp10.Success)
+            if (titleMatch.Success)
             {
-                string PageTitle = tmp10.ToString();
+                string PageTitle = titleMatch.ToString();
                 MasterData.PageTitle = PageTitle.Substring(7, PageTitle.Length - 15);
             }
             else
@@ -1263,9 +1258,9 @@ namespace WebPictureViewer
                 MasterData.PageTitle = MasterData.DownloadUrl;
             }
 
-            foreach (Match tmp1 in Reg_match1.Matches(pageScript))
+            foreach (Match match in Reg_match1.Matches(pageScript))
             {
-                TempStr = tmp1.ToString();
+                TempStr = match.ToString();
                 if (TempStr.Contains('%')) TempStr = ReplaceEncodedChars(TempStr);
                 PageAttributeLines.Add(TempStr);
 
@@ -1285,9 +1280,9 @@ namespace WebPictureViewer
                 }
             }
 
-            foreach (Match tmp2 in Reg_match2.Matches(pageScript))
+            foreach (Match match in Reg_match2.Matches(pageScript))
             {
-                TempStr = tmp2.ToString();
+                TempStr = match.ToString();
                 if (TempStr.Contains('%')) TempStr = ReplaceEncodedChars(TempStr);
                 PageAttributeLines.Add(TempStr);
                 if (MasterData.URLLevel == 1)
@@ -1306,9 +1301,9 @@ namespace WebPictureViewer
                 }
             }
 
-            foreach (Match tmp3 in Reg_match3.Matches(pageScript))
+            foreach (Match match in Reg_match3.Matches(pageScript))
             {
-                TempStr = tmp3.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
                 if (MasterData.URLLevel == 1)
                 {
@@ -1360,39 +1355,39 @@ namespace WebPictureViewer
             }
             PageAttributeLines.Clear();
  
-            foreach (Match tmp4 in Reg_match4.Matches(pageScript))
+            foreach (Match match in Reg_match4.Matches(pageScript))
             {
-                TempStr = tmp4.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
             }
 
-            foreach (Match tmp42 in Reg_match42.Matches(pageScript))
+            foreach (Match match in Reg_match42.Matches(pageScript))
             {
-                TempStr = tmp42.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
             }
 
-            foreach (Match tmp6 in Reg_match6.Matches(pageScript))
+            foreach (Match match in Reg_match6.Matches(pageScript))
             {
-                TempStr = tmp6.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
             }
 
-            foreach (Match tmp7 in Reg_match7.Matches(pageScript))
+            foreach (Match match in Reg_match7.Matches(pageScript))
             {
-                TempStr = tmp7.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
             }
 
-            foreach (Match tmp8 in Reg_match8.Matches(pageScript))
+            foreach (Match match in Reg_match8.Matches(pageScript))
             {
-                TempStr = tmp8.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
             }
 
-            foreach (Match tmp9 in Reg_match9.Matches(pageScript))
+            foreach (Match match in Reg_match9.Matches(pageScript))
             {
-                TempStr = tmp9.ToString();
+                TempStr = match.ToString();
                 PageAttributeLines.Add(TempStr);
             }
 
@@ -1941,8 +1936,7 @@ namespace WebPictureViewer
 
             var ImageData = AppIsolatedStorage.CreateFile(FileName);
 
-            BitmapImage bi = new BitmapImage();
-            bi = (BitmapImage)CanvasImageSource;
+            BitmapImage bi = (BitmapImage)CanvasImageSource;
 
             WriteableBitmap wbmp = new WriteableBitmap(bi);
 
