@@ -1469,12 +1469,8 @@ namespace WebPictureViewer
             Regex myRegex21 = new Regex("http://");
 
             Regex myRegex22 = new Regex("http://.*?/");
-            StringBuilder NewPageScript = new StringBuilder();
             
             List<string> HrefQueue = new List<string>();
-            List<string> Links = new List<string>();
-            List<string> Images = new List<string>();
-            List<string> ImageLinks = new List<string>();
             string str = "";
             //find the title and save for later
             Regex myRegex16 = new Regex("<title>.*</title>");

@@ -238,20 +238,20 @@ namespace WebPictureViewer
         }
         private void ShowConnectionErrMsg()
         {
-            string ErrMsg1 = "";
+            string errmsg = "";
             switch (dataConnectionType)
             {
                 case "Wireless80211":
-                    ErrMsg1 = "Wifi connection not available, please update settings to use an alternate data connection";
+                    errmsg = "Wifi connection not available, please update settings to use an alternate data connection";
                     break;
                 case "MobileBroadband":
-                    ErrMsg1 = "Cellular data connection not available, please update settings to use an alternate data connection.  If a cellular connection is available, try turning off WiFi.";
+                    errmsg = "Cellular data connection not available, please update settings to use an alternate data connection.  If a cellular connection is available, try turning off WiFi.";
                     break;
                 default:
-                    ErrMsg1 = "Preferred data connection not available, please update settings to use an alternate data connection";
+                    errmsg = "Preferred data connection not available, please update settings to use an alternate data connection";
                     break;
             }
-            MessageBox.Show(ErrMsg1);
+            MessageBox.Show(errmsg);
         }
 
         private void BingLoadMore_Click(Object sender, EventArgs e)
@@ -351,7 +351,7 @@ namespace WebPictureViewer
             string searchResult;
             try
             {
-                searchResult = (e.Result);
+                searchResult = e.Result;
             }
             catch
             {
@@ -362,9 +362,9 @@ namespace WebPictureViewer
             byte[] byteArray = Encoding.UTF8.GetBytes(e.Result);
             MemoryStream stream = new MemoryStream(byteArray);
             var xdoc = XDocument.Load(XmlReader.Create(stream));
-            var newXmlString1 = xdoc.ToString();
-            var regEx22 = new Regex("\r\n");
-            regEx22.Replace(newXmlString1, " ");
+            var newXmlString = xdoc.ToString();
+            var newLineRegx = new Regex("\r\n");
+            newLineRegx.Replace(newXmlString, " ");
 
             Regex bingRegx = new Regex("<mms:MediaUrl>.*.</mms:MediaUrl>");
             Regex imgRegx = new Regex("http.*.jpg");
@@ -376,21 +376,18 @@ namespace WebPictureViewer
             Regex widthRegx = new Regex("<mms:Width>.*.</mms:Width>");
             Regex fileSizeRegx = new Regex("<mms:FileSize>.*.</mms:FileSize>");
             string link2 = "";
-            string link3 = "";
             int index = 0;
             string LinkStr = "";
-            foreach (Match match in bingRegx.Matches(newXmlString1))
+            foreach (Match match in bingRegx.Matches(newXmlString))
             {
                 link2 = match.ToString();
-                link3 = link2;
-                link3.ToLower();
                 LinkStr = link2.Substring((14), link2.Length - (14 * 2 + 1));
                 ImageLinksData.Add(new BingImageAttrib());
                 index = ImageLinksData.Count - 1;
                 ImageLinksData[index].ImageUrl = LinkStr;
             }
             index = 0;
-            foreach (Match match in thumpRegx.Matches(newXmlString1))
+            foreach (Match match in thumpRegx.Matches(newXmlString))
             {
                 link2 = match.ToString();
                 if (index > ImageLinksData.Count - 1)
@@ -407,7 +404,7 @@ namespace WebPictureViewer
             }
             index = 0;
             bool Adv = false;
-            foreach (Match match in heightRegx.Matches(newXmlString1))
+            foreach (Match match in heightRegx.Matches(newXmlString))
             {
                 if (Adv)
                 {
@@ -440,7 +437,7 @@ namespace WebPictureViewer
             }
             index = 0;
             Adv = false;
-            foreach (Match match in widthRegx.Matches(newXmlString1))
+            foreach (Match match in widthRegx.Matches(newXmlString))
             {
                 if (Adv)
                 {
@@ -473,7 +470,7 @@ namespace WebPictureViewer
             }
             index = 0;
             Adv = false;
-            foreach (Match match in fileSizeRegx.Matches(newXmlString1))
+            foreach (Match match in fileSizeRegx.Matches(newXmlString))
             {
                 if (Adv)
                 {

@@ -1237,11 +1237,7 @@ namespace WebPictureViewer
             Regex Reg_matchH = new Regex(@"http://.*?/");
             Regex Reg_match10 = new Regex(@"<title>.*</title>");
 
-            StringBuilder RemainderData = new StringBuilder();
             List<string> PageAttributeLines = new List<string>();
-            List<string> TempList1 = new List<string>();
-            List<string> TempList2 = new List<string>();
-            List<string> TempList3 = new List<string>();
 
 
             string TempStr = "";
