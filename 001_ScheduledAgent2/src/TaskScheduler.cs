@@ -940,9 +940,6 @@ namespace ScheduledTaskAgentImageDownload
             System.Text.RegularExpressions.Match webMatch;
             string myRootLink;
 
-            StringBuilder myBuff = new StringBuilder();
-
-            List<string> myMatchList1 = new List<string>();
 
             // Find img with img src
             Regex mHrefsCont = new Regex(@" href=.*?>*.<img.*?>", RegexOptions.IgnoreCase);
@@ -986,9 +983,9 @@ namespace ScheduledTaskAgentImageDownload
             // Find href with href= .... image  --- anywhere in the browser master page
             matchPatternSearch = mHrefsCont;
 
-            foreach (Match matchResult1 in matchPatternSearch.Matches(pageScript))
+            foreach (Match matchResult in matchPatternSearch.Matches(pageScript))
             {
-                matchPattern = matchResult1.ToString();
+                matchPattern = matchResult.ToString();
                 myMatchList.Add(matchPattern);
                 Cnt++;
                 if (Cnt > 10)
@@ -999,9 +996,9 @@ namespace ScheduledTaskAgentImageDownload
             Cnt = 0;
             // Find href with href= .... image in background of span class
             matchPatternSearch = mHrefspan;
-            foreach (Match matchResult1 in matchPatternSearch.Matches(pageScript))
+            foreach (Match matchResult in matchPatternSearch.Matches(pageScript))
             {
-                matchPattern = matchResult1.ToString();
+                matchPattern = matchResult.ToString();
                 myMatchList.Add(matchPattern);
                 Cnt++;
                 if (Cnt > 10)
@@ -1024,29 +1021,29 @@ namespace ScheduledTaskAgentImageDownload
                 myRootLink = this.DownloadUrl;
             }
 
-            foreach (string matchResult1 in myMatchList)
+            foreach (string matchResult in myMatchList)
             {
 
-                m1 = mLink1.Match(matchResult1);
-                m2 = mLink2.Match(matchResult1);
+                m1 = mLink1.Match(matchResult);
+                m2 = mLink2.Match(matchResult);
                 if ((m1.Success == true) && (m2.Success == false))
                 {
-                    urlMatch = mHrefsNoWeb1.Match(matchResult1);
+                    urlMatch = mHrefsNoWeb1.Match(matchResult);
                     if (urlMatch.Success)
                     {
                         MatchWebLink(m1, urlMatch, myRootLink);
                     }
-                    urlMatch = mHrefsNoWeb2.Match(matchResult1);
+                    urlMatch = mHrefsNoWeb2.Match(matchResult);
                     if (urlMatch.Success)
                     {
                         MatchWebLink(m1, urlMatch, myRootLink);
                     }
-                    urlMatch = mHrefsWeb1.Match(matchResult1);
+                    urlMatch = mHrefsWeb1.Match(matchResult);
                     if (urlMatch.Success)
                     {
                         MatchWebLink(m1, urlMatch, myRootLink);
                     }
-                    urlMatch = mHrefsWeb2.Match(matchResult1);
+                    urlMatch = mHrefsWeb2.Match(matchResult);
                     if (urlMatch.Success)
                     {
                         MatchWebLink(m1, urlMatch, myRootLink);
@@ -1114,22 +1111,22 @@ namespace ScheduledTaskAgentImageDownload
             }
             //-----------------------------------------------------------------
             // Filter the messages for url's
-            foreach (string matchResult1 in myMatchList)
+            foreach (string matchResult in myMatchList)
             {
                 // *** mLink1, mt1 and mt2 candidates for ImageURL links
 
-                m1 = mLink1.Match(matchResult1);
-                m2 = mLink2.Match(matchResult1);
+                m1 = mLink1.Match(matchResult);
+                m2 = mLink2.Match(matchResult);
                 if ((m1.Success == true) && (m2.Success == false))
                 {
                     MatchImageLink(m1, myRootLink);
                 }
-                m3 = mt1.Match(matchResult1);
+                m3 = mt1.Match(matchResult);
                 if (m3.Success)
                 {
                     MatchImageLink(m3, myRootLink);
                 }
-                m4 = mt2.Match(matchResult1);
+                m4 = mt2.Match(matchResult);
                 if (m4.Success)
                 {
                     MatchImageLink(m4, myRootLink);
@@ -1195,7 +1192,7 @@ namespace ScheduledTaskAgentImageDownload
         {
             string webLink = "";
             string imgHref = "";
-            string imgHref1 = "";
+            string pageHref = "";
             Match urlMatch;
             int Ndx;
 
@@ -1208,7 +1205,7 @@ namespace ScheduledTaskAgentImageDownload
             string imgLinkPage = mt.ToString();
             int Index = imgLinkPage.IndexOf("src=");
             Index = Index + 5;
-            imgHref = imgLinkPage.Substring(Index, imgLinkPage.ToString().Length - Index);
+            imgHref = imgLinkPage.Substring(Index, imgLinkPage.Length - Index);
             urlMatch = httpMatch.Match(imgHref);
             if (urlMatch.Success == false)
             {
@@ -1236,31 +1233,31 @@ namespace ScheduledTaskAgentImageDownload
                 }
             }
             imgLinkPage = ml.ToString();
-            imgHref1 = imgLinkPage.Substring(7, imgLinkPage.ToString().Length - 8);
-            urlMatch = httpMatch.Match(imgHref1);
+            pageHref = imgLinkPage.Substring(7, imgLinkPage.Length - 8);
+            urlMatch = httpMatch.Match(pageHref);
             if (urlMatch.Success == false)
             {
                 if ((rootUrl.Substring(rootUrl.Length - 1, 1) == "/") && (imgHref.Substring(0, 1) == "/"))
                 {
-                    MyImage[Ndx].ImageMasterPageURL = rootUrl.Substring(0, rootUrl.Length - 1) + imgHref1;
+                    MyImage[Ndx].ImageMasterPageURL = rootUrl.Substring(0, rootUrl.Length - 1) + pageHref;
                 }
                 else
                 {
                     if ((rootUrl.Substring(rootUrl.Length - 1, 1) != "/") && (imgHref.Substring(0, 1) == "/"))
                     {
-                        MyImage[Ndx].ImageMasterPageURL = rootUrl + imgHref1;
+                        MyImage[Ndx].ImageMasterPageURL = rootUrl + pageHref;
                     }
                     else
                     {
-                        MyImage[Ndx].ImageMasterPageURL = rootUrl + "/" + imgHref1;
+                        MyImage[Ndx].ImageMasterPageURL = rootUrl + "/" + pageHref;
                     }
                 }
             }
             else
             {
-                if (imgHref1 != null)
+                if (pageHref != null)
                 {
-                    MyImage[Ndx].ImageMasterPageURL = imgHref1;
+                    MyImage[Ndx].ImageMasterPageURL = pageHref;
                 }
             }
         }
@@ -1282,7 +1279,7 @@ namespace ScheduledTaskAgentImageDownload
             string imgLinkPage = mt.ToString();
             int Index = imgLinkPage.IndexOf("src=");
             Index = Index + 5;
-            webLink = imgLinkPage.Substring(Index, imgLinkPage.ToString().Length - Index);
+            webLink = imgLinkPage.Substring(Index, imgLinkPage.Length - Index);
             urlMatch = httpMatch.Match(webLink);
             if (urlMatch.Success == false)
             {
