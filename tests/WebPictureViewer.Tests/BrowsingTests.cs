@@ -44,17 +44,18 @@ namespace WebPictureViewer.Tests
                 web.Page("index.html", "Gallery",
                     "<a href=\"/p1.html\"><img src=\"/thumbs/t1.jpg\"></a>",
                     "<img src=\"/big/b2.jpg\">",
-                    "<a href=\"/go?to=" + web.Root + "/p2.html\"><img src=\"" + web.Root + "/thumbs/t2.jpg\"></a>",
+                    "<a href=\"/go?to=" + Uri.EscapeDataString(web.Root + "/p2.html").ToLower() + "\"><img src=\"" + web.Root + "/thumbs/t2.jpg\"></a>",
                     "<a href=\"/p3.html\"><img src=\"/thumbs/t3.jpg\"></a>",
                     "<img src=\"/big/shared.jpg\">",
                     "<img src=\"/img?u=" + web.Root + "/big/b2.jpg\">",
                     "<img src=\"/big/Photo.JPG\">");
                 web.Page("p2.html", "Two", "<img src=\"/big/b2.jpg\">", "<img src=\"" + web.Root + "/big/shared.jpg\">");
 
-                string output = phone.Run("select MainsList 1", "type WebAdr " + web.Root + "/", "tap GoPics", "select ThumpPivot1ListBox 1",
+                string output = phone.Run("select MainsList 1", "appbar save", "type WebAdr " + web.Root + "/", "tap GoPics", "select ThumpPivot1ListBox 1",
                     "select ThumpPivot2ListBox 0", "wait 2", "appbar next", "appbar start slide show", "wait 11", "appbar stop slide show",
                     "appbar lock screen", "tap HomeBut", "pivot MainPivot pictures", "tap next", "0", "back", "1");
 
+                Assert.Contains("=== IEServices ===", Phone.After(output, "appbar save"));
                 string pictures = Phone.After(output, "tap GoPics");
                 Assert.Contains("[pictures]", pictures);
                 Assert.Contains("0: Image 101x81 px", pictures);

@@ -239,6 +239,10 @@ namespace WebPictureViewer
                 MessageBox.Show("You cannot save an image when donwload is in progress or slideshow is active. Please try after the download is complete or pause the slideshow.");
                 return;
             }
+            if (CanvasImageSource == null)
+            {
+                return;
+            }
 
             ShowBusyAnimation("Saving...");
             string imageFile = "TileImg.jpg";

@@ -1638,7 +1638,7 @@ namespace WebPictureViewer
             str = str.Replace("%3e", ">");
             str = str.Replace("%7e", "~");
 
-            return str2;
+            return str;
         }
 
         /// <summary>
@@ -1803,11 +1803,11 @@ namespace WebPictureViewer
             //if match15 is success then the extracted URL is absolute, otherwise it is relative
             if (!match15.Success)
             {
-                if (rootUrl.Substring(rootUrl.Length - 1, 1) == "/" && str0.Substring(0, 1) == "/")
+                if (rootUrl.Substring(rootUrl.Length - 1, 1) == "/" && str2.Substring(0, 1) == "/")
                 {
                     MasterData.MyImage[indx].ImageMasterPageURL = rootUrl.Substring(0, rootUrl.Length - 2) + str2;
                 }
-                else if (rootUrl.Substring(rootUrl.Length - 1, 1) != "/" && str0.Substring(0, 1) == "/")
+                else if (rootUrl.Substring(rootUrl.Length - 1, 1) != "/" && str2.Substring(0, 1) == "/")
                 {
                     MasterData.MyImage[indx].ImageMasterPageURL = rootUrl + str2;
 

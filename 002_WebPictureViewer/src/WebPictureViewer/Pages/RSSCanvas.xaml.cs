@@ -1438,7 +1438,7 @@ namespace WebPictureViewer
             str = str.Replace("%3c", "<");
             str = str.Replace("%3e", ">");
             str = str.Replace("%7e", "~"); ;
-            return OriginalStr;
+            return str;
         }
 
         public void ScanUniqueUrl()
@@ -1586,11 +1586,11 @@ namespace WebPictureViewer
             rm = Reg_matchp.Match(tStr2);
             if (!rm.Success)
             {
-                if (rootUrl.Substring(rootUrl.Length - 1, 1) == "/" && tStr1.Substring(0, 1) == "/")
+                if (rootUrl.Substring(rootUrl.Length - 1, 1) == "/" && tStr2.Substring(0, 1) == "/")
                 {
                     MasterData.MyImage[Indexer].ImageMasterPageURL = rootUrl.Substring(0, rootUrl.Length - 1) + tStr2;
                 }
-                else if (rootUrl.Substring(rootUrl.Length - 1, 1) != "/" && tStr1.Substring(0, 1) == "/")
+                else if (rootUrl.Substring(rootUrl.Length - 1, 1) != "/" && tStr2.Substring(0, 1) == "/")
                 {
                     MasterData.MyImage[Indexer].ImageMasterPageURL = rootUrl + tStr2;
                 }
@@ -1915,6 +1915,10 @@ namespace WebPictureViewer
             if (SlideShowActive || !MasterData.DownloadComplete)
             {
                 MessageBox.Show("You cannot save an image when donwload is in progress or slideshow is active. Please try after the download is complete or pause the slideshow.");
+                return;
+            }
+            if (CanvasImageSource == null)
+            {
                 return;
             }
 
@@ -2394,7 +2398,7 @@ namespace WebPictureViewer
             ScrollVtimer.Stop();
             ScrollVUtimer.Stop();
             ScrollHLtimer.Stop();
-            ScrollHLtimer.Stop();
+            ScrollHtimer.Stop();
             Storyboard sb = new Storyboard();
             sb.Completed += new EventHandler(sb_Completed);
             DoubleAnimation showAnimation = new DoubleAnimation();
