@@ -47,7 +47,7 @@ namespace WebPictureViewer.Tests
                 Assert.Contains("[message box] Purchase App?", Phone.After(output, "appbar load more"));
                 Assert.Contains("[launcher] marketplace", Phone.After(output, "1"));
                 Assert.Contains("ListBox BingListBox1 (10 items)", Phone.After(output, "pivot MainPivot search"));
-                Assert.Matches(@"Image ImgZoom 3(2[6-9]|3[0-5])x200 px", Phone.After(output, "select BingListBox1 0"));
+                Assert.Matches(@"Image ImgZoom 31\dx200 px", Phone.After(output, "select BingListBox1 0"));
             }
         }
 

@@ -287,7 +287,12 @@ namespace WebPictureViewer
                 }
             }
 
-            BingFromCount = BingFromCount + 1 + bingImageLoadCount;
+            if (backgroundWorkerBingImage.IsBusy)
+            {
+                MessageBox.Show("previous download incomplete");
+                return;
+            }
+            BingFromCount = BingFromCount + BingToCount;
             imageListUri.Clear();
             ImageLinksData.Clear();
             BingDownloadCount = 0;
@@ -757,6 +762,7 @@ namespace WebPictureViewer
             {
                 if (!imgAttrib.ThumpUrl.StartsWith("http"))
                 {
+                    SetDownloadComplete(client);
                     return;
                 }
                 switch (client)
@@ -785,8 +791,32 @@ namespace WebPictureViewer
                 MessageBox.Show("Error opening web link, check address " + exc.Message);
                 DownloadComplete = true;
                 IsWebClientBusy = false;
+                SetDownloadComplete(client);
             }
 
+        }
+        private void SetDownloadComplete(int client)
+        {
+            switch (client)
+            {
+                case 1:
+                    Download1Complete = true;
+                    break;
+                case 2:
+                    Download2Complete = true;
+                    break;
+                case 3:
+                    Download3Complete = true;
+                    break;
+                case 4:
+                    Download4Complete = true;
+                    break;
+                case 5:
+                    Download5Complete = true;
+                    break;
+                default:
+                    break;
+            }
         }
 
         public void BingDownLoadFileData1(object sender, OpenReadCompletedEventArgs e)
@@ -1906,6 +1936,7 @@ namespace WebPictureViewer
                 result = Guide.EndShowMessageBox(ExitCheck);
                 if (result == 1)
                 {
+                    e.Cancel = true;
                     NavigationService.GoBack();
                 }
                 else
@@ -1915,6 +1946,7 @@ namespace WebPictureViewer
             }
             else
             {
+                e.Cancel = true;
                 NavigationService.GoBack();
             }
         }
