@@ -95,12 +95,14 @@ namespace WebPictureViewer
             using (var savefile = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 if (savefile.FileExists(name)) savefile.DeleteFile(name);
-                var myFileStream = savefile.CreateFile(name);
-                BitmapImage bi3 = new BitmapImage();
-                bi3.SetSource(photoData);
-                WriteableBitmap wb = new WriteableBitmap(bi3);
-                wb.SaveJpeg(myFileStream, wb.PixelWidth, wb.PixelHeight, 0, 85);
-                myFileStream.Close();
+                using (var myFileStream = savefile.CreateFile(name))
+                {
+                    BitmapImage bi3 = new BitmapImage();
+                    bi3.SetSource(photoData);
+                    WriteableBitmap wb = new WriteableBitmap(bi3);
+                    wb.SaveJpeg(myFileStream, wb.PixelWidth, wb.PixelHeight, 0, 85);
+                    myFileStream.Close();
+                }
             }
         }
   

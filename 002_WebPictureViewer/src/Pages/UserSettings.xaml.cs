@@ -837,6 +837,8 @@ namespace WebPictureViewer.Pages
 
             catch(Exception e)
                {
+               fs.Dispose();
+               MessageBox.Show("filewrite error");
                }
 
 
