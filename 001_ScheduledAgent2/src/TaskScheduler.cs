@@ -715,6 +715,8 @@ namespace ScheduledTaskAgentImageDownload
         //**************************************************************************************************
         private void InitDownloadParms()
         {
+            WC1.DownloadStringCompleted -= DownloadStringDataCompleted;
+            WC1.OpenReadCompleted -= DownLoadFileData;
             WC1.DownloadStringCompleted += DownloadStringDataCompleted;
             WC1.OpenReadCompleted += DownLoadFileData;
 
@@ -1144,7 +1146,7 @@ namespace ScheduledTaskAgentImageDownload
             this.MyImageUnique.Clear();
 
             // Find Image links
-            for (int i = 0; i <= this.MyImage.Count - 2; i++)
+            for (int i = 0; i <= this.MyImage.Count - 1; i++)
             {
                 if (this.MyImage[i].ImageURL != this.MyImage[i].ImageMasterPageURL)
                 {
@@ -1159,7 +1161,7 @@ namespace ScheduledTaskAgentImageDownload
             }
 
             // Find web link 
-            for (int i = 0; i <= this.MyImage.Count - 2; i++)
+            for (int i = 0; i <= this.MyImage.Count - 1; i++)
             {
                 if (this.MyImage[i].ImageURL == this.MyImage[i].ImageMasterPageURL)
                 {
@@ -1237,13 +1239,13 @@ namespace ScheduledTaskAgentImageDownload
             urlMatch = httpMatch.Match(pageHref);
             if (urlMatch.Success == false)
             {
-                if ((rootUrl.Substring(rootUrl.Length - 1, 1) == "/") && (imgHref.Substring(0, 1) == "/"))
+                if ((rootUrl.Substring(rootUrl.Length - 1, 1) == "/") && (pageHref.Substring(0, 1) == "/"))
                 {
                     MyImage[Ndx].ImageMasterPageURL = rootUrl.Substring(0, rootUrl.Length - 1) + pageHref;
                 }
                 else
                 {
-                    if ((rootUrl.Substring(rootUrl.Length - 1, 1) != "/") && (imgHref.Substring(0, 1) == "/"))
+                    if ((rootUrl.Substring(rootUrl.Length - 1, 1) != "/") && (pageHref.Substring(0, 1) == "/"))
                     {
                         MyImage[Ndx].ImageMasterPageURL = rootUrl + pageHref;
                     }
