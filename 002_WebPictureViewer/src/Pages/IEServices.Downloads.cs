@@ -1621,7 +1621,6 @@ namespace WebPictureViewer
         /// </summary>
         public string ReplaceEncodedChars(string str)
         {
-            string str2 = str;
             str = str.Replace("%3b", ";");
             str = str.Replace("%3f", "?");
             str = str.Replace("%2f", "/");

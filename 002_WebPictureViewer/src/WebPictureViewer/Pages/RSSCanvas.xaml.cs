@@ -1422,7 +1422,6 @@ namespace WebPictureViewer
 
         public string ReplaceEncodedChars(string str)
         {
-            string OriginalStr = str;
             str = str.Replace("%3b", ";");
             str = str.Replace("%3f", "?");
             str = str.Replace("%2f", "/");
